@@ -1,0 +1,10 @@
+namespace Cyvebex.LinkedIn
+{
+    public class CyvebexAccountLinkedIn : CyvebexPlaceAccountBase
+    {
+        public CyvebexAccountLinkedIn()
+        {
+            this.Provider = Provider.LinkedIn;
+        }
+    }
+}

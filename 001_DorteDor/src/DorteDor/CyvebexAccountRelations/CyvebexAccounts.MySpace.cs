@@ -1,0 +1,10 @@
+namespace Cyvebex.MySpace
+{
+    public class CyvebexAccountMySpace : CyvebexPlaceAccountBase
+    {
+        public CyvebexAccountMySpace()
+        {
+            this.Provider = Provider.MySpace;
+        }
+    }
+}
