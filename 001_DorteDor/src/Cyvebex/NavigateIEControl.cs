@@ -39,6 +39,7 @@ namespace Cyvebex
                     (_strDestURL.IndexOf("|") != -1))
                 {
                     string strMID;
+                    string strFolder;
 
                     int sepPos;
 

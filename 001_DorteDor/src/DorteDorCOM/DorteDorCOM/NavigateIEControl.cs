@@ -14,7 +14,7 @@ namespace Cyvebex
 {
     public partial class NavigateIEControl : UserControl, BrowserNavigation
     {
-        private void GMailLogin()
+        private void GMailLogin(bool bLogin)
         {
             
             _nStep++;
@@ -220,7 +220,7 @@ namespace Cyvebex
             if (userAccount.Cookies.Count == 0)
             {
                 Uri uri = new Uri("http://mail.google.com/mail/");
-                CookieContainer cookContainer = CyvebexControl.GetUriCookieContainer(uri);
+                CookieContainer cookContainer = PlacesForm.GetUriCookieContainer(uri);
                 CookieCollection ccGMail = new CookieCollection();
                 ccGMail.Add(cookContainer.GetCookies(uri));
 
@@ -248,6 +248,7 @@ namespace Cyvebex
                 }
                 else
                 {
+                    ServicePointManager.CertificatePolicy = new AcceptAllCertificatePolicy();
                     string str_LoginURL = "https://secure.delicious.com/login?";
                     int nLoop = 0;
                     int nMove = 0;

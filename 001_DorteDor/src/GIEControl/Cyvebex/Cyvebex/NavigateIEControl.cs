@@ -14,7 +14,6 @@ using System.Security.Permissions;
 using SHDocVw;
 using Microsoft.Win32;
 using GIEWrapper;
-using ExternalObjects;
 using GIEBandObjectLib;
 #endregion
 
