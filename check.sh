@@ -4,5 +4,5 @@ set -e
 cd "$(dirname "$0")"
 dotnet build Cyvebex.sln -nologo -v q
 RUNNER="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net452/xunit.console.exe"
-export MONO_IOMAP=all MONO_REGISTRY_PATH="$(mktemp -d)" HOME="$(mktemp -d)"
-xvfb-run -a mono "$RUNNER" tests/bin/Cyvebex.Tests.dll -parallel none
+export LD_LIBRARY_PATH="$PWD/bin" MONO_IOMAP=all MONO_REGISTRY_PATH="$(mktemp -d)" HOME="$(mktemp -d)"
+xvfb-run -a mono "$RUNNER" tests/bin/Cyvebex.Tests.dll -parallel none -noshadow

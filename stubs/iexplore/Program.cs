@@ -8,47 +8,61 @@ using System.Windows.Forms;
 
 namespace IEStandIn
 {
-    static class Program
+    public class IEWindow : Form
     {
         const string SIDEBAR_CLSID = "{AE07101B-6902-0272-AF68-0333EA26E113}";
 
-        [STAThread]
-        static void Main(string[] args)
+        public readonly SHDocVw.WebBrowserClass Browser;
+        public readonly object BHO;
+        public readonly Control Band;
+
+        public IEWindow()
         {
-            Application.EnableVisualStyles();
-            Form window = new Form();
-            window.Size = new System.Drawing.Size(1000, 700);
+            Size = new System.Drawing.Size(1000, 700);
             TextBox page = new TextBox();
             page.Multiline = true;
             page.ReadOnly = true;
             page.ScrollBars = ScrollBars.Vertical;
             page.Dock = DockStyle.Fill;
-            window.Controls.Add(page);
-            window.CreateControl();
+            Controls.Add(page);
+            CreateControl();
 
-            SHDocVw.WebBrowserClass browser = new SHDocVw.WebBrowserClass(page);
-            browser.DocumentComplete += delegate(object pDisp, ref object URL)
+            Browser = new SHDocVw.WebBrowserClass(page);
+            Browser.DocumentComplete += delegate(object pDisp, ref object URL)
             {
-                window.Text = browser.LocationName + " - Internet Explorer";
-                page.Text = browser.LocationURL + Environment.NewLine + Environment.NewLine + ((mshtml.IHTMLDocument2)browser.Document).body.innerText;
+                Text = Browser.LocationName + " - Internet Explorer";
+                page.Text = Browser.LocationURL + Environment.NewLine + Environment.NewLine + ((mshtml.IHTMLDocument2)Browser.Document).body.innerText;
             };
 
-            Assembly addin = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "CyvebexIE.dll"));
-            object bho = Activator.CreateInstance(addin.GetType("Cyvebex.CyvebexBHO"));
-            bho.GetType().GetMethod("SetSite").Invoke(bho, new object[] { browser });
+            Assembly addin = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(IEWindow).Assembly.Location), "CyvebexIE.dll"));
+            BHO = Activator.CreateInstance(addin.GetType("Cyvebex.CyvebexBHO"));
+            BHO.GetType().GetMethod("SetSite").Invoke(BHO, new object[] { Browser });
 
-            Control band = (Control)Activator.CreateInstance(addin.GetType("Cyvebex.CyvebexControl"));
-            band.Dock = DockStyle.Left;
-            band.Width = 220;
-            window.Controls.Add(band);
-            band.GetType().GetMethod("SetSite").Invoke(band, new object[] { browser });
-            browser.BrowserBarRequested += delegate(string clsid, bool show)
+            Band = (Control)Activator.CreateInstance(addin.GetType("Cyvebex.CyvebexControl"));
+            Band.Dock = DockStyle.Left;
+            Band.Width = 220;
+            Controls.Add(Band);
+            Band.GetType().GetMethod("SetSite").Invoke(Band, new object[] { Browser });
+            Browser.BrowserBarRequested += delegate(string clsid, bool show)
             {
-                if (string.Compare(clsid, SIDEBAR_CLSID, true) == 0) band.Visible = show;
+                if (string.Compare(clsid, SIDEBAR_CLSID, true) == 0) Band.Visible = show;
             };
+        }
 
+        public void Navigate(string url)
+        {
             object o = null;
-            browser.Navigate(args.Length > 0 ? args[0] : "about:blank", ref o, ref o, ref o, ref o);
+            Browser.Navigate(url, ref o, ref o, ref o, ref o);
+        }
+    }
+
+    static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+            IEWindow window = new IEWindow();
+            window.Navigate(args.Length > 0 ? args[0] : "about:blank");
             Application.Run(window);
         }
     }
