@@ -240,7 +240,7 @@ namespace Cyvebex
 		{
 			if(e.command.CompareTo("showDocument") == 0 && e.args.Length > 0)
 			{
-				m_cyvebexControl.ShowDocument("abount:blank");
+				m_cyvebexControl.ShowDocument("about:blank");
 				
 				String strUsername = e.args;
 				strUsername = strUsername.Substring(0, strUsername.IndexOf("|"));
