@@ -1,6 +1,6 @@
 // Stand-in for Internet Explorer's MSHTML document object model (the mshtml interop), for running
 // the add-in without IE. Pages are parsed with HtmlAgilityPack; click() and execScript are kept
-// in Clicks and Scripts so that a run can read them.
+// in Clicks and Scripts, and printed, so that a run can read them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -113,7 +113,7 @@ namespace mshtml
         public IHTMLWindow2 parentWindow { get { return this; } }
         public IHTMLWindow2 top { get { return _top; } }
         public IHTMLDocument2 document { get { return this; } }
-        public object execScript(string code, string language) { Scripts.Add(code); return null; }
+        public object execScript(string code, string language) { Scripts.Add(code); Console.WriteLine("execScript: " + code); return null; }
 
         List<HTMLDocumentClass> Frames
         {
@@ -177,7 +177,7 @@ namespace mshtml
             public string innerHTML { get { return Node.InnerHtml; } set { Node.InnerHtml = value; } }
             public IHTMLElement parentElement { get { return Node.ParentNode == null ? null : new Element(_owner, Node.ParentNode); } }
             public object document { get { return _owner; } }
-            public void click() { Clicks.Add(tagName + (string.IsNullOrEmpty(id) ? "" : "#" + id) + " " + innerText.Trim()); }
+            public void click() { Clicks.Add(tagName + (string.IsNullOrEmpty(id) ? "" : "#" + id) + " " + innerText.Trim()); Console.WriteLine("click: " + Clicks[Clicks.Count - 1]); }
         }
     }
 }

@@ -102,7 +102,12 @@ namespace AxSHDocVw
         public object Document { get { return _browser.Document; } }
         public string LocationURL { get { return _browser.LocationURL; } }
 
-        public void Navigate(string URL) { object o = null; _browser.Navigate(URL, ref o, ref o, ref o, ref o); }
+        public void Navigate(string URL)
+        {
+            Console.WriteLine("hidden browser: " + URL);
+            object o = null;
+            _browser.Navigate(URL, ref o, ref o, ref o, ref o);
+        }
         public void Stop() { _browser.Stop(); }
         public void BeginInit() { }
         public void EndInit() { }

@@ -28,10 +28,15 @@ namespace IEStandIn
             CreateControl();
 
             Browser = new SHDocVw.WebBrowserClass(page);
+            // shown once the add-in's own DocumentComplete handlers have run, with what they filled in
             Browser.DocumentComplete += delegate(object pDisp, ref object URL)
             {
-                Text = Browser.LocationName + " - Internet Explorer";
-                page.Text = Browser.LocationURL + Environment.NewLine + Environment.NewLine + ((mshtml.IHTMLDocument2)Browser.Document).body.innerText;
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    Text = Browser.LocationName + " - Internet Explorer";
+                    page.Text = Browser.LocationURL + Environment.NewLine + Environment.NewLine + ((mshtml.IHTMLDocument2)Browser.Document).body.innerText;
+                    Console.WriteLine("page: " + Browser.LocationURL + " | " + ((mshtml.IHTMLDocument2)Browser.Document).body.innerText.Trim());
+                });
             };
 
             Assembly addin = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(IEWindow).Assembly.Location), "CyvebexIE.dll"));
