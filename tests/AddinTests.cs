@@ -213,9 +213,10 @@ namespace Cyvebex.Tests
             AxSHDocVw.AxWebBrowser hidden = Field<NavigateIEControl>(band, "_navigateIEControl").Controls.OfType<AxSHDocVw.AxWebBrowser>().Single();
 
             band.WebNavigation.Navigate("", "Google", "", "Ann Lee|Hi there|12/01/2026 10:00|Inbox", "me@gmail.com|p&w|2");
-            Assert.Equal("https://www.google.com/accounts/ServiceLoginAuth?continue=http%3A%2F%2Fmail.google.com%2Fmail&service=mail&rm=false&Email=me%40gmail.com&Passwd=p%26w", hidden.LocationURL);
+            Assert.Equal("https://www.google.com/accounts/ServiceLoginAuth?continue=http%3A%2F%2Fmail.google.com%2Fmail&service=mail&rm=false&Email=me%40gmail.com", hidden.LocationURL);
+            Assert.Equal("Passwd=p%26w", hidden.PostedData);
             Pump(() => hidden.LocationURL.Contains("as_from"));
-            string date = HttpUtility.UrlEncode(HttpUtility.UrlEncode(Convert.ToDateTime("12/01/2026").ToUniversalTime().ToString()));
+            string date = HttpUtility.UrlEncode(Convert.ToDateTime("12/01/2026").ToUniversalTime().ToString());
             Assert.Equal("http://mail.google.com/mail/h/?s=v&fv=as&as_from=Ann+Lee&as_subj=Hi+there&as_within=1d&as_date=" + date, hidden.LocationURL);
         }
 
@@ -231,6 +232,13 @@ namespace Cyvebex.Tests
             Pump(() => ((mshtml.IHTMLElement)doc.getElementsByName("body-msgForm").item(0, 0)).innerText.Length > 0);
             Assert.Equal("You´ve got to check out Cyvebex", ((mshtml.IHTMLElement)doc.getElementsByName("subject-msgForm").item(0, 0)).innerText);
             Assert.StartsWith("Hello,", ((mshtml.IHTMLElement)doc.getElementsByName("body-msgForm").item(0, 0)).innerText);
+
+            // the text to replace is looked for in every frame, not the first alone
+            Page("f1.html", "<html><body><p>other</p></body></html>");
+            Page("f2.html", "<html><body><p>Cyvebex</p></body></html>");
+            window.Navigate(Page("frames.html", "<html><body><iframe src='f1.html'></iframe><iframe src='f2.html'></iframe></body></html>"));
+            Pump(() => window.Browser.LocationURL.EndsWith("frames.html"));
+            Assert.True(((NavigateIEControl)((CyvebexControl)window.Band).WebNavigation).FindElementToReplace("Cyvebex", "<b>Cyvebex Sidebar</b>"));
         }
 
         [Fact]

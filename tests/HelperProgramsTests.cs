@@ -35,30 +35,44 @@ namespace Cyvebex.Tests
         }
 
         [Fact]
-        public void OpenNewIE_OpensLastUserLogin_ElseTheUninstallPage()
+        public void OpenNewIE_OpensTheUninstallPageForLastUserLogin()
         {
-            Assert.Equal("http://localhost/inbox.html", OpenIEWith("http://localhost/inbox.html"));
+            Assert.Equal("http://dev.cyvebex.example/uninstall.html?username=jane", OpenIEWith("jane"));
             Assert.Equal("http://dev.cyvebex.example/uninstall.html?username=", OpenIEWith(null));
         }
 
-        [Fact]
-        public void RenameCyvebexFFExist_MovesInstallDirNewToCyvebex()
+        static string InstallDirNew(string root)
         {
-            string root = TempDir();
             string oldDir = Path.Combine(root, "New");
             Directory.CreateDirectory(Path.Combine(oldDir, "Flex"));
             File.WriteAllText(Path.Combine(oldDir, "Flex", "m.swf"), "swf");
             RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Cyvebex");
             key.SetValue("InstallDirNew", oldDir);
             key.Close();
+            return oldDir;
+        }
+
+        [Fact]
+        public void RenameCyvebexFFExist_MovesInstallDirNewToCyvebex()
+        {
+            string root = TempDir();
+            string oldDir = InstallDirNew(root);
 
             new RenameCyvebexFFExist.RemaneCyvebex().ChangeFolderName();
 
             Assert.Equal("swf", File.ReadAllText(Path.Combine(root, "Cyvebex", "Flex", "m.swf")));
             Assert.False(Directory.Exists(oldDir));
-            key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Cyvebex");
+            RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Cyvebex");
             Assert.Equal(Path.Combine(root, "Cyvebex"), Path.GetFullPath(((string)key.GetValue("InstallDir")).Replace('\\', '/')));
             key.Close();
+
+            // a copy that fails (a file stands where the Flex folder must go) keeps the old folder
+            root = TempDir();
+            oldDir = InstallDirNew(root);
+            Directory.CreateDirectory(Path.Combine(root, "Cyvebex"));
+            File.WriteAllText(Path.Combine(root, "Cyvebex", "Flex"), "file");
+            Record.Exception(() => new RenameCyvebexFFExist.RemaneCyvebex().ChangeFolderName());
+            Assert.Equal("swf", File.ReadAllText(Path.Combine(oldDir, "Flex", "m.swf")));
         }
 
         [Fact]

@@ -102,11 +102,19 @@ namespace AxSHDocVw
         public object Document { get { return _browser.Document; } }
         public string LocationURL { get { return _browser.LocationURL; } }
 
+        /// <summary>The form data of the last navigation that posted some, for a run to read.</summary>
+        public string PostedData { get; private set; }
+
         public void Navigate(string URL)
         {
-            Console.WriteLine("hidden browser: " + URL);
             object o = null;
-            _browser.Navigate(URL, ref o, ref o, ref o, ref o);
+            Navigate(URL, ref o, ref o, ref o, ref o);
+        }
+        public void Navigate(string URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
+        {
+            if (PostData != null) PostedData = System.Text.Encoding.UTF8.GetString((byte[])PostData);
+            Console.WriteLine("hidden browser: " + URL + (PostData == null ? "" : " (posted " + ((byte[])PostData).Length + " bytes)"));
+            _browser.Navigate(URL, ref Flags, ref TargetFrameName, ref PostData, ref Headers);
         }
         public void Stop() { _browser.Stop(); }
         public void BeginInit() { }

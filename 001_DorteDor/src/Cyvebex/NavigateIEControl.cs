@@ -796,7 +796,9 @@ namespace Cyvebex
                             }
                         }
                         mshtml.IHTMLDocument2 doc2 = frame.document;
-                        return FindElementToReplace(doc2, strElementToReplace, strReplace);
+                        if (FindElementToReplace(doc2, strElementToReplace, strReplace))
+                            return true;
+                        i++;
                     }
                 }
             }
@@ -824,7 +826,7 @@ namespace Cyvebex
                         if (strOption.ToUpper() == "FACEBOOK")
                         {
                             if ((m_Element.className == strElementToClick)
-                                && (strElementToClick != "inputsubmit"))
+                                && (strElementToClick != "inputsubmit") && (strElementToClick != "UIComposer_Attachment_Button"))
                             {
                                 // three clicks are needed to share
                                 m_Element.click();

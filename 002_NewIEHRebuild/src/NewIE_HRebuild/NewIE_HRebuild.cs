@@ -40,7 +40,7 @@ namespace OpenNewIE
 				
 				string LastUserLogin = (string)aKey.GetValue(lastUserLoginKeyName);
 				if(LastUserLogin!= null && LastUserLogin.Length > 0) {
-					result = LastUserLogin;				
+					result += LastUserLogin;				
 				}
 				aKey.Close();									
 			} catch(Exception ex) {

@@ -22,6 +22,8 @@ namespace RenameCyvebexFFExist
             string strPcDirTmp = string.Empty;
             RegistryKey hklm = Registry.LocalMachine;
             hklm = hklm.OpenSubKey("SOFTWARE\\Cyvebex", true);
+            if (hklm != null)
+                hklm.Close();
 
             hklm = Registry.LocalMachine;
             hklm = hklm.OpenSubKey("SOFTWARE\\Cyvebex");
@@ -36,7 +38,8 @@ namespace RenameCyvebexFFExist
             }
             else
                 strPcDirTmp = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Gathera\";
-            hklm.Close();
+            if (hklm != null)
+                hklm.Close();
             if (strPcDirTmp.Length > 0)
             {
                 strPcDirTmp = strPcDirTmp.TrimEnd(Convert.ToChar(@"\"));
@@ -107,13 +110,14 @@ namespace RenameCyvebexFFExist
                     }
                     catch (Exception exSubDir)
                     {
+                        throw;
                     }
                 }
  
             }
             catch (Exception ex)
             {
-     
+                throw;
             }
         }
 

@@ -67,8 +67,8 @@ namespace UnRegister
 			   try 
 			   {
 				RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\\Microsoft\\Internet Explorer\\Extensions\\{AE07101B-6902-0272-AF68-0333EA26E114}", true); //true, this key will be writable
-				rk.DeleteValue("Icon");
-				rk.DeleteValue("HotIcon");
+				rk.DeleteValue("Icon", false);
+				rk.DeleteValue("HotIcon", false);
 			
 				rk.Close();
 		   

@@ -21,15 +21,18 @@ namespace Cyvebex
 
             if (_nStep <= 1)
             {
+                object oEmpty = null;
+                object oPostData = System.Text.Encoding.UTF8.GetBytes("Passwd=" + HttpUtility.UrlEncode(userAccount.Password));
+                object oHeaders = "Content-Type: application/x-www-form-urlencoded\r\n";
                 if (userAccount.Account.ToLower().IndexOf("gmail.com") != -1 || 
                 userAccount.Account.ToLower().IndexOf("googlemail.com") != -1 || userAccount.Account.IndexOf("@") == -1)
                 {
                     _strValue = _strDestURL;
 
-                    strNavigateURL = STR_GOOGLE_LOGIN + userAccount.Account + "&Passwd=" + HttpUtility.UrlEncode(userAccount.Password);
+                    strNavigateURL = "http://mail.google.com/mail";
 
                    axWebBrowser1.Navigate(STR_GOOGLE_LOGIN +
-                        HttpUtility.UrlEncode(userAccount.Account) + "&Passwd=" + HttpUtility.UrlEncode(userAccount.Password));
+                        HttpUtility.UrlEncode(userAccount.Account), ref oEmpty, ref oEmpty, ref oPostData, ref oHeaders);
                     return;
                 }
                 else
@@ -42,9 +45,9 @@ namespace Cyvebex
                     "/LoginAction2?service=mail&passive=true&rm=false&continue=https%3A%2F%2Fmail.google.com%2Fa%2F" + strDomain
                     + "&Email=";
 
-                    strNavigateURL = str_GAPPS_LOGIN + account + "&Passwd=" + HttpUtility.UrlEncode(userAccount.Password);
+                    strNavigateURL = "https://mail.google.com/a/" + strDomain;
 
-                    axWebBrowser1.Navigate(str_GAPPS_LOGIN + account + "&Passwd=" + HttpUtility.UrlEncode(userAccount.Password));
+                    axWebBrowser1.Navigate(str_GAPPS_LOGIN + account, ref oEmpty, ref oEmpty, ref oPostData, ref oHeaders);
                     return;
                 }
             }
@@ -105,7 +108,6 @@ namespace Cyvebex
                             dtDate = dtDate.ToUniversalTime();
 
                             strDate = dtDate.ToString();
-                            strDate = HttpUtility.UrlEncode(strDate);
                         }
 
                         strDate = HttpUtility.UrlEncode(strDate);
@@ -188,7 +190,7 @@ namespace Cyvebex
                             ShowDestination();
                         }
                     }
-                    if ((_nRetrySearch == 0 && _nStep == 6 && bResults != false) || (_nRetrySearch == 1 && bResults != false))
+                    if (_strDestURL.IndexOf("&as_subj=") != -1 && ((_nRetrySearch == 0 && _nStep == 6 && bResults != false) || (_nRetrySearch == 1 && bResults != false)))
                     {
                         _nStep = 2;
                         _nRetrySearch++;
@@ -253,7 +255,7 @@ namespace Cyvebex
                     int nLoop = 0;
                     int nMove = 0;
 
-                    str_LoginPOST = "jump=http%3A%2F%2Fdelicious.com%2Fhome&noui=no&v=&username=" + strAccount +
+                    str_LoginPOST = "jump=http%3A%2F%2Fdelicious.com%2Fhome&noui=no&v=&username=" + HttpUtility.UrlEncode(strAccount) +
                         "&password=" + HttpUtility.UrlEncode(strPassword) + "&submit=Sign+In";
 
                     while (true)
@@ -423,7 +425,7 @@ namespace Cyvebex
                                         nEndIndex = strSource.IndexOf("\"", nIndex);
                                         strPW = strSource.Substring(nIndex, nEndIndex - nIndex);
 
-                                        str_LoginPOST = strUsername + "=" + strAccount +
+                                        str_LoginPOST = strUsername + "=" + HttpUtility.UrlEncode(strAccount) +
                                            "&" + strPW + "=" + HttpUtility.UrlEncode(strPassword);
                                     }
                                 }
