@@ -58,7 +58,7 @@ namespace Cyvebex.Tests
             string root = TempDir();
             string oldDir = InstallDirNew(root);
 
-            new RenameCyvebexFFExist.RemaneCyvebex().ChangeFolderName();
+            new RenameCyvebexFFExist.RenameCyvebex().ChangeFolderName();
 
             Assert.Equal("swf", File.ReadAllText(Path.Combine(root, "Cyvebex", "Flex", "m.swf")));
             Assert.False(Directory.Exists(oldDir));
@@ -71,7 +71,7 @@ namespace Cyvebex.Tests
             oldDir = InstallDirNew(root);
             Directory.CreateDirectory(Path.Combine(root, "Cyvebex"));
             File.WriteAllText(Path.Combine(root, "Cyvebex", "Flex"), "file");
-            Record.Exception(() => new RenameCyvebexFFExist.RemaneCyvebex().ChangeFolderName());
+            Record.Exception(() => new RenameCyvebexFFExist.RenameCyvebex().ChangeFolderName());
             Assert.Equal("swf", File.ReadAllText(Path.Combine(oldDir, "Flex", "m.swf")));
         }
 

@@ -114,8 +114,8 @@ namespace Cyvebex
             this.axShockwaveFlash.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axShockwaveFlash.OcxState")));
             this.axShockwaveFlash.Size = new System.Drawing.Size(530, 320);
             this.axShockwaveFlash.TabIndex = 6;
-            this.axShockwaveFlash.FSCommand += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FSCommandEventHandler(axShockwaveFlash2_FSCommand);
-            this.axShockwaveFlash.FlashCall += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEventHandler(axShockwaveFlash2_FlashCall);
+            this.axShockwaveFlash.FSCommand += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FSCommandEventHandler(axShockwaveFlash_FSCommand);
+            this.axShockwaveFlash.FlashCall += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEventHandler(axShockwaveFlash_FlashCall);
             // 
             // timerShow2
             // 
@@ -153,7 +153,7 @@ namespace Cyvebex
 
         #region Flash Events and Communication Handling
 
-        private void axShockwaveFlash2_FlashCall(object sender, AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEvent e)
+        private void axShockwaveFlash_FlashCall(object sender, AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEvent e)
         {
             try
             {
@@ -232,26 +232,26 @@ namespace Cyvebex
             }
         }
 
-        private void axShockwaveFlash2_FSCommand(object sender, AxShockwaveFlashObjects._IShockwaveFlashEvents_FSCommandEvent e)
+        private void axShockwaveFlash_FSCommand(object sender, AxShockwaveFlashObjects._IShockwaveFlashEvents_FSCommandEvent e)
         {
             if (e.command.CompareTo("showDocument") == 0)
             {
                 if (e.args.Length > 0)
                 {
-                    string x;
-                    string y;
+                    string strURL;
+                    string strAccount;
                     if (e.args.IndexOf("|") != -1)
                     {
-                        x = e.args.Substring(0, e.args.IndexOf("|"));
-                        y = e.args.Substring(e.args.IndexOf("|") + 1);
+                        strURL = e.args.Substring(0, e.args.IndexOf("|"));
+                        strAccount = e.args.Substring(e.args.IndexOf("|") + 1);
 
-                        if (CyvebexControl.ForgotPassword(x))
+                        if (CyvebexControl.ForgotPassword(strURL))
                         {
-                            m_cyvebexControl.WebNavigation.NavigateForgotPassword(x, y);
+                            m_cyvebexControl.WebNavigation.NavigateForgotPassword(strURL, strAccount);
                         }
                         else
                         {
-                            m_cyvebexControl.ShowDocument(x);
+                            m_cyvebexControl.ShowDocument(strURL);
                         }
                     }
                     else

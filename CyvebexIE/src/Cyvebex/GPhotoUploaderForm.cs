@@ -86,7 +86,7 @@ namespace Cyvebex
             this.axShockwaveFlash.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axShockwaveFlash.OcxState")));
             this.axShockwaveFlash.Size = new System.Drawing.Size(784, 564);
             this.axShockwaveFlash.TabIndex = 4;
-            this.axShockwaveFlash.FlashCall+=new AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEventHandler(axShockwaveFlash2_FlashCall);
+            this.axShockwaveFlash.FlashCall+=new AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEventHandler(axShockwaveFlash_FlashCall);
             // 
             // timerFade
             // 
@@ -162,7 +162,7 @@ namespace Cyvebex
         
         #region Flash Events and Communication Handling
 
-        private void axShockwaveFlash2_FlashCall(object sender, AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEvent e)
+        private void axShockwaveFlash_FlashCall(object sender, AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEvent e)
         {
             try
             {

@@ -114,8 +114,8 @@ namespace Cyvebex
 			this.axShockwaveFlash.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axShockwaveFlash.OcxState")));
 			this.axShockwaveFlash.Size = new System.Drawing.Size(650, 500);
 			this.axShockwaveFlash.TabIndex = 6;
-			this.axShockwaveFlash.FSCommand += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FSCommandEventHandler(this.axShockwaveFlash2_FSCommand);
-			this.axShockwaveFlash.FlashCall += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEventHandler(this.axShockwaveFlash2_FlashCall);
+			this.axShockwaveFlash.FSCommand += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FSCommandEventHandler(this.axShockwaveFlash_FSCommand);
+			this.axShockwaveFlash.FlashCall += new AxShockwaveFlashObjects._IShockwaveFlashEvents_FlashCallEventHandler(this.axShockwaveFlash_FlashCall);
 			// 
 			// timerCoolShow
 			// 
@@ -201,7 +201,7 @@ namespace Cyvebex
 			m_cyvebexBHO._webbrowser.ShowBrowserBar(ref guid, ref show, ref unusedArg);
 		}
 
-		private void axShockwaveFlash2_FlashCall(object sender, _IShockwaveFlashEvents_FlashCallEvent e)
+		private void axShockwaveFlash_FlashCall(object sender, _IShockwaveFlashEvents_FlashCallEvent e)
 		{
 			try
 			{
@@ -275,7 +275,7 @@ namespace Cyvebex
 			}
 		}
 
-		private void axShockwaveFlash2_FSCommand(object sender, _IShockwaveFlashEvents_FSCommandEvent e)
+		private void axShockwaveFlash_FSCommand(object sender, _IShockwaveFlashEvents_FSCommandEvent e)
 		{
 		}
 

@@ -39,7 +39,7 @@ namespace Cyvebex
         private string _strDestURL = "";
         private string _strValue = "";
         private string strNavigateURL = "";
-        private string strURLFaebook = STR_FACEBOOK_HOME;
+        private string strURLFacebook = STR_FACEBOOK_HOME;
         private string strURLUser = "";
         private string strAccount = "";
 
@@ -169,7 +169,7 @@ namespace Cyvebex
                     DeliciousLogin(false, userAccount.Account, userAccount.Password);
                     break;
                 case Provider.Facebook:
-                    strURLFaebook = strURL.StartsWith("http") ? strURL : STR_FACEBOOK_HOME;
+                    strURLFacebook = strURL.StartsWith("http") ? strURL : STR_FACEBOOK_HOME;
                     ShowDestination();
                     break;
                 default:

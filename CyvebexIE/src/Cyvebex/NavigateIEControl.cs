@@ -257,7 +257,7 @@ namespace Cyvebex
                         bFirstLoginFlickr = false;
                         break;
                     case Provider.Facebook:
-                        m_cyvebexControl.ShowDocument(strURLFaebook);
+                        m_cyvebexControl.ShowDocument(strURLFacebook);
                         break;
 
                     case Provider.Hi5:

@@ -8,7 +8,7 @@ namespace RenameCyvebexFFExist
         {
             try
             {
-                RemaneCyvebex r = new RemaneCyvebex();
+                RenameCyvebex r = new RenameCyvebex();
                 r.ChangeFolderName();
 
                

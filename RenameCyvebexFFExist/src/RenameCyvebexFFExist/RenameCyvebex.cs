@@ -7,11 +7,11 @@ using System.IO;
 namespace RenameCyvebexFFExist
 {
     /// <summary>
-    /// Summary description for RemaneCyvebex.
+    /// Summary description for RenameCyvebex.
     /// </summary>
-    public class RemaneCyvebex
+    public class RenameCyvebex
     {
-        public RemaneCyvebex()
+        public RenameCyvebex()
         {
             
         }
