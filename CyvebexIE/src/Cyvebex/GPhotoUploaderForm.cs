@@ -273,7 +273,7 @@ namespace Cyvebex
             try
             {
                 NativeMethods.ReleaseCapture();
-                NativeMethods.SendMessage(Handle, 0xA1, 0x2, 0);
+                NativeMethods.SendMessage(Handle, NativeMethods.WM_NCLBUTTONDOWN, NativeMethods.HTCAPTION, 0);
             }
             catch (Exception ex)
             {
@@ -311,7 +311,7 @@ namespace Cyvebex
 
                     if (m_nFadeCount == 23)
                     {
-                        Opacity = (double)0.97;
+                        Opacity = 0.97;
                         timerFade.Stop();
                     }
                 }
@@ -493,9 +493,7 @@ namespace Cyvebex
                 }
             }
 
-            strText = builder.ToString();
-
-            return strText;
+            return builder.ToString();
         }
 
         /// <summary>

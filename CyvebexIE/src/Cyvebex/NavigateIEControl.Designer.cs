@@ -21,7 +21,6 @@ namespace Cyvebex
         private const string STR_YAHOO_SHOWMESSAGE_FIRST_PARTS = "http://us.mg1.mail.yahoo.com/dc/launch?.rand=1&action=showMessage&mid=";
         private const string STR_YAHOO_SHOWMESSAGE_SECONDS_PARTS = "&fid=";
         private const string STR_GOOGLE_LOGIN = "https://www.google.com/accounts/ServiceLoginAuth?continue=http%3A%2F%2Fmail.google.com%2Fmail&service=mail&rm=false&Email=";
-        private const string STR_WINDOWSLIVE_INBOX = "http://mail.live.com/mail/mail.aspx?rru=inbox";
         private const string STR_FACEBOOK_HOME = "http://www.facebook.com/home.php";
         private const string STR_DELICIOUS = "http://delicious.com/";
         private const string STR_DELICIOUS_LOGIN = "https://secure.delicious.com/login?jump=http%3A%2F%2Fdelicious.com%2Fhome";

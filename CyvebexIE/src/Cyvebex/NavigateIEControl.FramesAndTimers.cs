@@ -84,7 +84,7 @@ namespace Cyvebex
                         {
                             object item = i;
                             mshtml.IHTMLWindow2 win = (mshtml.IHTMLWindow2)doc.frames.item(ref item);
-                            mshtml.IHTMLDocument2 document = (mshtml.IHTMLDocument2)win.document;
+                            mshtml.IHTMLDocument2 document = win.document;
 
                             System.Collections.IEnumerator e = ((mshtml.HTMLDocument)document).all.GetEnumerator();
                             while (e.MoveNext() && e.Current != null)
@@ -221,8 +221,7 @@ namespace Cyvebex
                     { }
                 }
 
-                mshtml.IHTMLDocument2 newsDoc = (mshtml.IHTMLDocument2)axWebBrowser1.Document;
-                return FindElementClickByHTMLAx(newsDoc, strElementToClick, strOption);
+                return FindElementClickByHTMLAx(doc, strElementToClick, strOption);
             }
             catch (System.Exception)
             {
@@ -242,7 +241,7 @@ namespace Cyvebex
                         {
                             object item = i;
                             mshtml.IHTMLWindow2 win = (mshtml.IHTMLWindow2)doc.frames.item(ref item);
-                            mshtml.IHTMLDocument2 document = (mshtml.IHTMLDocument2)win.document;
+                            mshtml.IHTMLDocument2 document = win.document;
 
                             System.Collections.IEnumerator e = ((mshtml.HTMLDocument)document).all.GetEnumerator();
                             while (e.MoveNext() && e.Current != null)

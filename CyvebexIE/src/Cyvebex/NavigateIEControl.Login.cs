@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using mshtml;
 using System.Security.Cryptography.X509Certificates;
-using Cyvebex;
 
 namespace Cyvebex
 {
@@ -23,7 +22,7 @@ namespace Cyvebex
             {
                 object oEmpty = null;
                 object oPostData = System.Text.Encoding.UTF8.GetBytes("Passwd=" + HttpUtility.UrlEncode(userAccount.Password));
-                object oHeaders = "Content-Type: application/x-www-form-urlencoded\r\n";
+                object oHeaders = "Content-Type: " + Cyvebex.ContactsReader.Utility.ContentTypeUrlEncoded + "\r\n";
                 if (userAccount.Account.ToLower().IndexOf("gmail.com") != -1 || 
                 userAccount.Account.ToLower().IndexOf("googlemail.com") != -1 || userAccount.Account.IndexOf("@") == -1)
                 {
@@ -294,12 +293,9 @@ namespace Cyvebex
                         http_WebReq.UserAgent = Cyvebex.ContactsReader.Utility.UserAgent;
                         http_WebReq.CookieContainer = new CookieContainer();
                         
-                        CookieCollection DeliciousCookies = new CookieCollection();
-                        DeliciousCookies = ccLoginDelicious;
-
-                        for (int i = 0; i < DeliciousCookies.Count; i++)
+                        for (int i = 0; i < ccLoginDelicious.Count; i++)
                         {
-                            Cookie cookie = DeliciousCookies[i];
+                            Cookie cookie = ccLoginDelicious[i];
                             cookie.Domain = "delicious.com";
                             http_WebReq.CookieContainer.Add(cookie);
                         }
@@ -418,7 +414,7 @@ namespace Cyvebex
                                     nEndIndex = strSource.IndexOf("\"", nIndex);
                                     strUsername = strSource.Substring(nIndex, nEndIndex - nIndex);
 
-                                    nIndex = nIndex = strSource.IndexOf("id=", nEndIndex);
+                                    nIndex = strSource.IndexOf("id=", nEndIndex);
                                     if (nIndex != -1)
                                     {
                                         nIndex = nIndex + 4;

@@ -72,12 +72,12 @@ namespace Cyvebex
                         if (userAccount.Domain.Trim().Length > 0)
                         {
                             _strDestURL = userAccount.Domain + ".mail.live.com/mail/InboxLight.aspx?ReadMessageId=" +
-                                strParts[0].ToString() + "&" + "FolderID=" + strParts[1].ToString() + "&" + "n=" + nTemp.ToString() + "&" + "wa=wsignin1.0";
+                                strParts[0] + "&" + "FolderID=" + strParts[1] + "&" + "n=" + nTemp.ToString() + "&" + "wa=wsignin1.0";
                         }
                         else
                         {
                             _strDestURL = "http://sn113w.snt113.mail.live.com/mail/InboxLight.aspx?ReadMessageId=" +
-                                strParts[0].ToString() + "&" + "FolderID=" + strParts[1].ToString() + "&" + "n=" + nTemp.ToString() + "&" + "wa=wsignin1.0";
+                                strParts[0] + "&" + "FolderID=" + strParts[1] + "&" + "n=" + nTemp.ToString() + "&" + "wa=wsignin1.0";
                         }
                     }
                 }

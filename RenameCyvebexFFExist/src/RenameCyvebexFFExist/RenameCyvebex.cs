@@ -100,8 +100,8 @@ namespace RenameCyvebexFFExist
                     try
                     {
                         DirectoryInfo nextTargetSubDir = target.CreateSubdirectory(diSourceSubDir.Name);
-                        string copySourceSubDir = diSourceSubDir.FullName.ToString();
-                        string copyTargetSubDir = nextTargetSubDir.FullName.ToString();
+                        string copySourceSubDir = diSourceSubDir.FullName;
+                        string copyTargetSubDir = nextTargetSubDir.FullName;
 
                         copySourceSubDir = copySourceSubDir.TrimEnd(Convert.ToChar(@"\"));
                         copyTargetSubDir = copyTargetSubDir.TrimEnd(Convert.ToChar(@"\"));

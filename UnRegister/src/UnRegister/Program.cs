@@ -31,7 +31,7 @@ namespace UnRegister
 			{
 
 				//Load your assembly
-				string strDLLFilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System).ToString() + @"\Esaya\Cyvebex\CyvebexIE.dll";
+				string strDLLFilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System) + @"\Esaya\Cyvebex\CyvebexIE.dll";
 				strDLLFilePath = strDLLFilePath.Replace("system32\\","");
 				DirectoryInfo di = new DirectoryInfo(strDLLFilePath);
 
